@@ -319,6 +319,44 @@ namespace VNCAdmin2._
 				this.secGrid.CellMouseUp += new DataGridViewCellMouseEventHandler(this.saveChange);
 			}
 		}
+
+		private void search(string text)
+		{
+			// Rows are removed from the end so the indexes still to visit stay valid.
+			for(int i = secGrid.Rows.Count - 1; i >= 0; i--)
+			{
+				string row = secGrid.Rows[i].Cells[1].Value + " " + secGrid.Rows[i].Cells[2].Value;
+				if(row.IndexOf(text, StringComparison.OrdinalIgnoreCase) < 0)
+					secGrid.Rows.RemoveAt(i);
+			}
+		}
+
+		private void saveChange(object sender, DataGridViewCellMouseEventArgs e)
+		{
+			if(e.RowIndex < 0 || e.ColumnIndex < 3)
+				return;
+			secGrid.CommitEdit(DataGridViewDataErrorContexts.Commit);
+			bool ticked = Convert.ToBoolean(secGrid[e.ColumnIndex, e.RowIndex].EditedFormattedValue);
+			globals Global = new globals();
+			SqlConnection myConnection = new SqlConnection(Global.connect);
+			// The row is always deleted first, so a repeated call leaves one row at most.
+			SqlCommand Command = new SqlCommand("DELETE FROM Security WHERE MachineID = @MachineID AND ADGroup = @ADGroup " + (ticked ? "INSERT INTO Security ( MachineID, ADGroup ) VALUES ( @MachineID, @ADGroup ) " : ""), myConnection);
+			Command.Parameters.AddWithValue("@MachineID", secGrid[0, e.RowIndex].Value);
+			Command.Parameters.AddWithValue("@ADGroup", secGrid.Columns[e.ColumnIndex].Name);
+			try
+			{
+				myConnection.Open();
+				Command.ExecuteNonQuery();
+			}
+			catch(Exception ex)
+			{
+				MessageBox.Show("Error saving security change.\n" + ex.Message);
+			}
+			finally
+			{
+				myConnection.Close();
+			}
+		}
 		#endregion *functions
 	}
 	#endregion SecurityEditor

@@ -364,8 +364,7 @@ namespace VNCAdmin2.@_
         {
             newconnect newConnect = new newconnect();
             newConnect.ShowDialog();
-
-
+            buildList(null);
         }
 
         private void tagManager_Click(object sender, EventArgs e)
@@ -400,6 +399,7 @@ namespace VNCAdmin2.@_
         {
             newconnect newConnect = new newconnect();
             newConnect.ShowDialog();
+            buildList(null);
         }
 
         private void toolStripMenuItem2_Click(object sender, EventArgs e)
@@ -504,6 +504,24 @@ namespace VNCAdmin2.@_
                     dbConnection2.Close();
                 }
             }
+        }
+
+        private void tagList_AfterSelect(object sender, TreeViewEventArgs e)
+        {
+            // A saved search is a search element of settings.xml named by its second attribute.
+            XmlDocument settings = new XmlDocument();
+            settings.Load("settings.xml");
+            foreach (XmlElement saved in settings.GetElementsByTagName("search"))
+            {
+                if (saved.Attributes.Count > 1 && saved.Attributes[1].Value == e.Node.Text)
+                {
+                    search doSearch = new search();
+                    runAdvSearch(doSearch.searchBuilder(saved.Attributes[0].Value, adGroups).ToString());
+                    return;
+                }
+            }
+            checkChild(e);
+            buildList(e.Node.Text);
         }
 
         private void compView_OnEscape(object sender, KeyPressEventArgs e)

@@ -25,14 +25,12 @@ namespace VNCAdmin2._
                 reader = new XmlTextReader("settings.xml");
                 reader.XmlResolver = null;
                 reader.WhitespaceHandling = WhitespaceHandling.None;
-                // The early return leaves the reader open, and the file stays locked until the
-                // reader is collected.
                 while (reader.Read())
                 {
                     if (reader.NodeType == XmlNodeType.Text)
                     {
                         String connect = reader.Value;
-
+                        reader.Close();
                         return connect;
                     }
                 }
@@ -53,9 +51,12 @@ namespace VNCAdmin2._
                 {
                     if (reader.NodeType == XmlNodeType.Element && reader.Name == "defaultGroup")
                     {
-                        return reader.ReadString();
+                        String value = reader.ReadString();
+                        reader.Close();
+                        return value;
                     }
                 }
+                reader.Close();
                 return null;
             }
         }
@@ -185,9 +186,12 @@ namespace VNCAdmin2._
                 {
                     if (reader.NodeType == XmlNodeType.Element && reader.Name == "backupLocation")
                     {
-                        return reader.ReadString();
+                        String value = reader.ReadString();
+                        reader.Close();
+                        return value;
                     }
                 }
+                reader.Close();
                 return null;
             }
         }

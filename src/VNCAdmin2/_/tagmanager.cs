@@ -33,6 +33,16 @@ namespace VNCAdmin2._
             InitializeComponent();
             loadTags();
         }
+        /// <summary>
+        /// ItemCheck fires before the check state changes; checkedItems follows the ticked parents.
+        /// </summary>
+        private void parentBox_OnCheck(object sender, ItemCheckEventArgs e)
+        {
+            string parent = parentBox.GetItemText(parentBox.Items[e.Index]);
+            checkedItems.Remove(parent);
+            if (e.NewValue == CheckState.Checked)
+                checkedItems.Add(parent);
+        }
         private void delTag_Click(object sender, EventArgs e)
         {
             DialogResult confirmDelete = MessageBox.Show("Are you sure you want to delete the tag, I know you just clicked the button to do it but it can cause machines to get isolated in the database.", "Confirm Deletion", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
@@ -184,9 +194,9 @@ namespace VNCAdmin2._
                     }
 
                 }
-                // Unchecking each item fires ItemCheck, which may change checkedItems while it is
-                // being enumerated.
-                foreach (string t in checkedItems)
+                // Unchecking each item fires ItemCheck, which changes checkedItems, so the loop
+                // walks a copy.
+                foreach (string t in checkedItems.ToArray())
                 {
                     int itemString = parentBox.FindStringExact(t);
                     parentBox.SetItemChecked(itemString, false);

@@ -69,5 +69,47 @@ namespace VNCAdmin2._
 
 
         }
+
+        /// <summary>
+        /// Copies every row of the eight schema tables from the old database into the new one,
+        /// whose tables must already exist.
+        /// </summary>
+        public void migrateDatabase(SqlConnection oldConnection, SqlConnection newConnection)
+        {
+            String[] tables = { "Commands", "Machines", "Security", "Tags", "TagLink", "TagParentLink", "UserTracking", "WMIData" };
+            try
+            {
+                oldConnection.Open();
+                newConnection.Open();
+                foreach (String table in tables)
+                {
+                    SqlDataReader reader = new SqlCommand("SELECT * FROM " + table, oldConnection).ExecuteReader();
+                    while (reader.Read())
+                    {
+                        SqlCommand insert = new SqlCommand("", newConnection);
+                        String columns = "", values = "";
+                        for (int i = 0; i < reader.FieldCount; i++)
+                        {
+                            columns += (i > 0 ? ", " : "") + reader.GetName(i);
+                            values += (i > 0 ? ", " : "") + "@p" + i;
+                            insert.Parameters.AddWithValue("@p" + i, reader.GetValue(i));
+                        }
+                        insert.CommandText = "INSERT INTO " + table + " ( " + columns + " ) VALUES ( " + values + " ) ";
+                        insert.ExecuteNonQuery();
+                    }
+                    reader.Close();
+                }
+                MessageBox.Show("Database upgrade complete.");
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error upgrading database:\n" + ex.Message);
+            }
+            finally
+            {
+                oldConnection.Close();
+                newConnection.Close();
+            }
+        }
     }
 }
