@@ -9,4 +9,5 @@ dotnet "$top/stubs/sqlserver/bin/Release/net10.0/sqlserver.dll" 1433 "$data/sql"
 sqlpid=$!
 trap 'kill $sqlpid $(cat "$data"/*/*.pid 2>/dev/null) 2>/dev/null' EXIT
 bash "$top/stubs/ldap/ldap.sh" "$data/ldap" || exit 1
+eval "$(bash "$top/stubs/kerberos/kerberos.sh" "$data/kerberos")" || exit 1
 until (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null; do sleep 0.2; done

@@ -143,6 +143,12 @@ class Session
         string Str(int at) => Encoding.Unicode.GetString(m, BitConverter.ToUInt16(m, at), BitConverter.ToUInt16(m, at + 2) * 2);
         int ps = Math.Clamp(BitConverter.ToInt32(m, 8), 512, 32767);
         bool sspi = (m[25] & 0x80) != 0; // fIntSecurity: accepted without looking at the ticket
+        if (!sspi && Str(40) == "")
+        {
+            Error(w, "Login failed for user ''.", 18456); // SQL Server refuses an empty login name
+            Done(w, 0xFD, 2, 0, 0);
+            return;
+        }
         string cat = Str(68);
         if (cat == "") cat = "master";
         var file = Path.Combine(dir, string.Concat(cat.Select(c => c == '/' || c == '\\' || c == 0 ? '_' : c)) + ".db");

@@ -92,18 +92,28 @@ namespace VNCAdmin2.Tests
         }
 
         [Fact]
-        public void CreateDatabaseMakesTheTablesOnceAndRunUpgradeCopiesEveryRow()
+        public void MigrationCreatesTheTablesOnceAndRunUpgradeCopiesEveryRowWithIntegratedSecurity()
         {
             string fresh = Catalog + "new";
-            string connect = new globals().connect.Replace(Catalog, fresh);
-            update_db db = new update_db();
-            db.createDatabase(Server, fresh, User, Password);
-            Assert.Empty(Messages);
-            db.createDatabase(Server, fresh, User, Password);
-            Assert.Contains("already exists", Messages.Single());
             Sql("INSERT INTO UserTracking VALUES ('vm\\root', 1, '2026-01-02 03:04:05') INSERT INTO WMIData VALUES (1, 'vm', 'Name', 'Win32_ComputerSystem')");
-            db.migrateDatabase(new SqlConnection(new globals().connect), new SqlConnection(connect));
-            Assert.Equal("Database upgrade complete.", Messages.Last());
+            Form1 main = OpenMain();
+            Dialogs.Enqueue(dialog => { Click(dialog, "migrateBtn"); dialog.Close(); });
+            Dialogs.Enqueue(dialog =>
+            {
+                Type(dialog, "newServerText", Server);
+                Type(dialog, "newDbText", fresh);
+                Click(dialog, "createDbBtn");
+                Click(dialog, "createDbBtn");
+                Type(dialog, "oldServerText", Server);
+                Type(dialog, "oldDbText", Catalog);
+                Click(dialog, "upgradeBtn");
+                dialog.Close();
+            });
+            Click(main, "confBtn");
+            Assert.Equal(4, Messages.Count);
+            Assert.Contains("table Commands already exists", Messages[1]);
+            Assert.Equal("Database upgrade complete.", Messages[3]);
+            string connect = "Data Source=" + Server + ";Initial Catalog=" + fresh + ";Integrated Security=True;";
             foreach (string table in new[] { "Commands", "Machines", "Security", "Tags", "TagLink", "TagParentLink", "UserTracking", "WMIData" })
                 Assert.Equal(Rows("SELECT * FROM " + table), Rows("SELECT * FROM " + table, connect));
         }

@@ -54,7 +54,7 @@ namespace VNCAdmin2._
         private void createDbBtn_Click(object sender, EventArgs e)
         {
             update_db dataSource = new update_db();
-            dataSource.createDatabase(newServerText.Text, newDbText.Text, null, null);
+            dataSource.createDatabase(newServerText.Text, newDbText.Text, "", "");
             // This message appears whether or not createDatabase succeeded, since nothing here
             // checks its result.
             System.Windows.Forms.MessageBox.Show("You'll still need to set up basic settings in the configuration dialog after running this.");
