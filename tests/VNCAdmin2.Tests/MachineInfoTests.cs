@@ -1,0 +1,68 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using VNCAdmin2._;
+using Xunit;
+
+namespace VNCAdmin2.Tests
+{
+    public class MachineInfoTests : ProgramTest
+    {
+        static readonly string user = Environment.UserDomainName + "\\" + Environment.UserName;
+
+        [Fact]
+        public void SqlWmiFillsWmiDataThatGetInfoAndTheInfoPanelShow()
+        {
+            Form1 main = OpenMain();
+            Focus(main, "127.0.0.1");
+            string info = null;
+            Dialogs.Enqueue(dialog =>
+            {
+                Click(dialog, "updateWMIdbBTN");
+                Click(dialog, "infoBtn");
+                info = ((Control)Field(dialog, "wmiProperties")).Text;
+                dialog.Close();
+            });
+            Click(main, "propBtn");
+            Assert.Equal(new[] { "Win32_ComputerSystem", "Win32_OperatingSystem", "Win32_Processor" }, Rows("SELECT DISTINCT Type FROM WMIData WHERE MachineID = 1 ORDER BY Type"));
+            Assert.Contains("Name : " + Environment.MachineName + "\n", info);
+            Assert.Contains("UserName : " + user + "\n", info);
+            Call(main, "systemInfo");
+            Assert.Equal(new[] { Environment.MachineName, user }, ((Control)Field(main, "sysInfo")).Text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(s => s.Length));
+        }
+
+        [Fact]
+        public void AComputerThatDoesNotAnswerGetsNoWmiData()
+        {
+            Sql("UPDATE Machines SET Address = 'nosuchhost.invalid' WHERE MachineID = 1");
+            editItem edit = new editItem("nosuchhost.invalid");
+            edit.Show();
+            Click(edit, "updateWMIdbBTN");
+            Assert.Equal("WMI Lookup Complete", ((Control)Field(edit, "wmiProgress")).Text);
+            Assert.Empty(Rows("SELECT * FROM WMIData"));
+        }
+
+        [Fact]
+        public void SelectingThisComputerShowsItOnlineWithItsUserAndPhone()
+        {
+            Form1 main = OpenMain();
+            ListViewItem item = ((ListView)Field(main, "compView")).Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == "127.0.0.1");
+            item.Focused = true;
+            item.Selected = true;
+            ToolStripItem userLbl = (ToolStripItem)Field(main, "usernameLbl");
+            Assert.True(WaitFor(() => userLbl.Visible));
+            Assert.Equal(user, userLbl.Text);
+            Assert.Equal("4321", ((ToolStripItem)Field(main, "phoneLbl")).Text);
+            Assert.Equal("System Online", item.ToolTipText);
+        }
+
+        [Fact]
+        public void AUserWithoutADirectoryEntryHasNoExtension()
+        {
+            ldap_lookup lookup = new ldap_lookup(null, null, null);
+            lookup.user = Environment.UserDomainName + "\\nobody";
+            lookup.ldapsearch();
+            Assert.Equal("", lookup.extension);
+        }
+    }
+}
