@@ -382,7 +382,7 @@ namespace VNCAdmin2.@_
 
         private void connectToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            loadVNC(compView.FocusedItem.Text);
+            loadVNC(compView.FocusedItem.SubItems[1].Text);
         }
 
         private void deleteToolStripMenuItem_Click(object sender, EventArgs e)
@@ -618,15 +618,18 @@ namespace VNCAdmin2.@_
             if (srchBox.Text != "")
             {
                 System.Random saveSearchRandom = new System.Random();
-                string srchName = "Custom Search" + saveSearchRandom.ToString();
+                string srchName = "Custom Search" + saveSearchRandom.Next();
                 
                 
-                XmlTextReader reader = new XmlTextReader("settings.xml");
+                XmlDocument settings = new XmlDocument();
                 try{
-                    do{
-                         
-                    } while(reader.Read());
-                    reader.Close();
+                    settings.Load("settings.xml");
+                    XmlElement saved = settings.CreateElement("search");
+                    saved.SetAttribute("query", srchBox.Text);
+                    saved.SetAttribute("name", srchName);
+                    settings.DocumentElement.AppendChild(saved);
+                    settings.Save("settings.xml");
+                    tagList.Nodes.Add(srchName);
                 }
                 catch(Exception er ){
                     MessageBox.Show("Error saving search:\n" + er.Message);
@@ -949,7 +952,7 @@ namespace VNCAdmin2.@_
                     {
                         if (pass == "")
                         {
-                            Process.Start("vncviewer.exe", "" + ename + "::" + port + "" + commands + "");//connect
+                            Process.Start("vncviewer.exe", "" + ename + "::" + port + " " + commands + "");//connect
                         }
                         else
                         {
@@ -1124,7 +1127,7 @@ namespace VNCAdmin2.@_
                     
                     isAdmin = true;
                 }
-                if(adminRole == false)
+                if(adminRole == false && isAdmin == false)
                 {
                     confBtn.Enabled = false;
                     newConnectBtn.Enabled = false;

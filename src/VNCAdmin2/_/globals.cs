@@ -137,8 +137,8 @@ namespace VNCAdmin2._
         }
 
         /// <summary>
-        /// Returns the highest TagID plus one, as text, for use as the next tag key. Returns null
-        /// if the table is empty or on any error.
+        /// Returns the highest TagID plus one, as text, for use as the next tag key; "1" when the
+        /// table is empty, and null on any error.
         /// </summary>
         internal string tagID()
         {
@@ -160,6 +160,7 @@ namespace VNCAdmin2._
                     return id;
                 }
                 reader.Close();
+                return "1";
 
             }
             catch (Exception)
