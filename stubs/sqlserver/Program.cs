@@ -4,7 +4,6 @@
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
-using System.Numerics;
 using System.Text;
 using Microsoft.Data.Sqlite;
 using SQLitePCL;
@@ -254,76 +253,35 @@ class Session
         }
 
         static string Date(DateTime d) => d.ToString(DateFmt, Inv);
-        static DateTime Base = new DateTime(1900, 1, 1);
-        long Int(int n) => n switch { 1 => B(), 2 => BitConverter.ToInt16(Bytes(2)), 4 => I32(), _ => BitConverter.ToInt64(Bytes(8)) };
-        int Days3() => m[p++] | m[p++] << 8 | m[p++] << 16;
 
-        // A parameter's TYPE_INFO and value; integers come back as long, texts as string, datetimes as ISO text.
+        // A parameter's TYPE_INFO and value (the types SqlClient sends for the program's values:
+        // int, bit, datetime, nvarchar/varchar and NULL); integers come back as long, datetimes as ISO text.
         public object Value()
         {
             byte t = B();
             switch (t)
             {
                 case 0x1F: return null;
-                case 0x30: return (long)B();
-                case 0x32: return (long)B();
-                case 0x34: return Int(2);
-                case 0x38: return Int(4);
-                case 0x7F: return Int(8);
-                case 0x3E: case 0x3B: case 0x3D: case 0x3A: case 0x3C: case 0x7A:
-                    return Fixed(t, t is 0x3E or 0x3D or 0x3C ? 8 : 4);
-                case 0x26: case 0x68: case 0x6D: case 0x6F: case 0x6E: case 0x24:
-                    { B(); int n = B(); return n == 0 ? null : Fixed(t, n); }
-                case 0x6A: case 0x6C: // decimal / numeric, handed on as a double
+                case 0x26: case 0x68: case 0x6F:
                     {
-                        B(); B(); int scale = B(), n = B();
+                        B(); int n = B();
                         if (n == 0) return null;
-                        int sign = B();
-                        var v = (double)new BigInteger(Bytes(n - 1), true) / Math.Pow(10, scale);
-                        return sign == 1 ? v : -v;
+                        if (t == 0x68) return (long)(B() != 0 ? 1 : 0);
+                        if (t == 0x6F) return Date(new DateTime(1900, 1, 1).AddDays(I32()).AddMilliseconds(Math.Round((uint)I32() / 0.3)));
+                        return n switch { 1 => B(), 2 => BitConverter.ToInt16(Bytes(2)), 4 => I32(), _ => BitConverter.ToInt64(Bytes(8)) };
                     }
-                case 0x28: { int n = B(); return n == 0 ? null : DateTime.MinValue.AddDays(Days3()).ToString("yyyy-MM-dd"); }
-                case 0x2A:
-                    {
-                        int scale = B(), n = B();
-                        if (n == 0) return null;
-                        var tb = new byte[8]; Array.Copy(Bytes(n - 3), tb, n - 3);
-                        var time = BitConverter.ToInt64(tb) * (long)Math.Pow(10, 7 - scale);
-                        return Date(DateTime.MinValue.AddDays(Days3()).AddTicks(time));
-                    }
-                case 0xE7: case 0xEF: case 0xA7: case 0xAF: case 0xA5: case 0xAD:
+                case 0xE7: case 0xEF: case 0xA7: case 0xAF:
                     {
                         int max = U16();
-                        if (t is not (0xA5 or 0xAD)) p += 5; // collation
+                        p += 5; // collation
                         byte[] b;
                         if (max == 0xFFFF) b = Plp();
                         else { int n = U16(); b = n == 0xFFFF ? null : Bytes(n); }
-                        return b == null ? null : t is 0xA5 or 0xAD ? b : Text(t, b);
-                    }
-                case 0x63: case 0x23: case 0x22:
-                    {
-                        p += t == 0x22 ? 4 : 9;
-                        int n = I32();
-                        if (n == -1) return null;
-                        var b = Bytes(n);
-                        return t == 0x22 ? b : Text(t, b);
+                        return b == null ? null : (t is 0xE7 or 0xEF ? Encoding.Unicode : Encoding.Latin1).GetString(b);
                     }
                 default: throw new SqlErr($"Parameter type 0x{t:X2} is not supported by this stand-in");
             }
         }
-
-        static string Text(byte t, byte[] b) => (t is 0xE7 or 0xEF or 0x63 ? Encoding.Unicode : Encoding.Latin1).GetString(b);
-
-        object Fixed(byte t, int n) => t switch
-        {
-            0x26 or 0x30 or 0x34 or 0x38 or 0x7F => Int(n),
-            0x68 or 0x32 => (long)(B() != 0 ? 1 : 0),
-            0x6D or 0x3E or 0x3B => n == 4 ? BitConverter.ToSingle(Bytes(4)) : BitConverter.ToDouble(Bytes(8)),
-            0x6F or 0x3D or 0x3A => n == 4 ? Date(Base.AddDays(U16()).AddMinutes(U16()))
-                                           : Date(Base.AddDays(I32()).AddMilliseconds(Math.Round((uint)I32() / 0.3))),
-            0x6E or 0x3C or 0x7A => (n == 4 ? I32() : ((long)I32() << 32 | (uint)I32())) / 10000.0,
-            _ => new Guid(Bytes(16)).ToString(),
-        };
     }
 
     // Runs a batch statement by statement; table variables are dropped at the end.

@@ -88,22 +88,16 @@ class TSql
                 bool p = ts[i + 1] == "(";
                 lim[d] = ts[i + (p ? 2 : 1)];
                 i += p ? 3 : 1;
-                if (U(i + 1) == "PERCENT") throw new SqlErr("TOP PERCENT is not supported");
                 continue;
             }
-            if (u == "DBO" && U(i + 1) == ".") { i++; continue; }
-            if (u == "GETDATE" && U(i + 1) == "(") { o.Add("strftime('%Y-%m-%d %H:%M:%f','now','localtime')"); i += 2; continue; }
             if (t[0] == '[') t = Q(t[1..^1].Replace("]]", "]"));
             else if (t[0] == '@' && Tables.Contains(t)) t = Q(t);
-            else if (u == "ISNULL") t = "IFNULL";
-            else if (u == "LEN") t = "LENGTH";
             o.Add(t);
             // a text column's type in CREATE TABLE / DECLARE: "( name type" or ", name type"
-            if (f is "CREATE" or "DECLARE" && d == 1 && (u.Contains("CHAR") || u.Contains("TEXT") || u == "SYSNAME")
+            if (f is "CREATE" or "DECLARE" && d == 1 && (u.Contains("CHAR") || u.Contains("TEXT"))
                 && i >= 2 && ts[i - 2] is "(" or "," && (char.IsLetter(ts[i - 1][0]) || ts[i - 1][0] is '[' or '"' or '_'))
             {
-                if (U(i + 1) == "(" && U(i + 2) == "MAX") i += 3;
-                else if (U(i + 1) == "(") do o.Add(ts[++i]); while (ts[i] != ")");
+                if (U(i + 1) == "(") do o.Add(ts[++i]); while (ts[i] != ")");
                 o.Add("COLLATE NOCASE");
             }
         }
