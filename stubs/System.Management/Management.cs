@@ -111,7 +111,7 @@ namespace System.Management
                 case "win32_processor":
                     schema = new[] { "Name", "NumberOfLogicalProcessors" };
                     var model = Lines("/proc/cpuinfo").FirstOrDefault(l => Regex.IsMatch(l, @"^model name\s*:"));
-                    rows = One(model?.Substring(model.IndexOf(':') + 1).Trim(), (uint)Environment.ProcessorCount);
+                    rows = One(model != null ? model.Substring(model.IndexOf(':') + 1).Trim() : Lscpu(), (uint)Environment.ProcessorCount);
                     break;
                 case "win32_pingstatus":
                     schema = new[] { "Address", "StatusCode" };
@@ -147,6 +147,24 @@ namespace System.Management
         {
             var l = Lines(file).FirstOrDefault()?.Trim();
             return string.IsNullOrEmpty(l) ? null : l;
+        }
+
+        // Arm's /proc/cpuinfo has no model name: lscpu names the processor by its vendor and model.
+        static string Lscpu()
+        {
+            try
+            {
+                var start = new Diagnostics.ProcessStartInfo("lscpu") { UseShellExecute = false, RedirectStandardOutput = true };
+                start.EnvironmentVariables["LC_ALL"] = "C";
+                string[] fields;
+                using (var p = Diagnostics.Process.Start(start))
+                    fields = p.StandardOutput.ReadToEnd().Split('\n');
+                var name = string.Join(" ", new[] { "Vendor ID", "Model name" }
+                    .Select(k => fields.FirstOrDefault(l => l.StartsWith(k + ":")))
+                    .Where(l => l != null).Select(l => l.Substring(l.IndexOf(':') + 1).Trim()));
+                return name == "" ? null : name;
+            }
+            catch (Exception) { return null; }
         }
 
         static uint Ping(string address)
