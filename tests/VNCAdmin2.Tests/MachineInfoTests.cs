@@ -28,7 +28,8 @@ namespace VNCAdmin2.Tests
             Assert.Contains("Name : " + Environment.MachineName + "\n", info);
             Assert.Contains("UserName : " + user + "\n", info);
             Call(main, "systemInfo");
-            Assert.Equal(new[] { Environment.MachineName, user }, ((Control)Field(main, "sysInfo")).Text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(s => s.Length));
+            string processor = Rows("SELECT Data FROM WMIData WHERE MachineID = 1 AND Type = 'Win32_Processor' AND WMIName = 'Name'").Single();
+            Assert.Equal(new[] { Environment.MachineName, user, processor }.OrderBy(s => s), ((Control)Field(main, "sysInfo")).Text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).OrderBy(s => s));
         }
 
         [Fact]
