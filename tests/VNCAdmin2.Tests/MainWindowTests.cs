@@ -57,7 +57,7 @@ namespace VNCAdmin2.Tests
         [Fact]
         public void DoubleClickAndQuickConnectStartTheViewer()
         {
-            using (Viewer viewer = new Viewer())
+            using (StandIns viewer = new StandIns("vncviewer.exe"))
             {
                 Form1 main = OpenMain();
                 Focus(main, "127.0.0.1");
@@ -65,8 +65,27 @@ namespace VNCAdmin2.Tests
                 NoDingTextBox quick = (NoDingTextBox)Field(main, "textBox1");
                 quick.Text = "127.0.0.9::5901 -password pw";
                 quick.NoDing(Keys.Enter);
-                Assert.Equal(new[] { "127.0.0.1::5900 -password secret", "127.0.0.9::5901 -password pw" }, viewer.Calls(2));
+                Assert.Equal(new[] { "vncviewer.exe 127.0.0.1::5900 -password secret", "vncviewer.exe 127.0.0.9::5901 -password pw" }, viewer.Calls(2));
                 Assert.Equal("", quick.Text);
+            }
+        }
+
+        [Fact]
+        public void AdminItemsStartPingTheAdminShareAndServicesOnTheComputer()
+        {
+            using (StandIns programs = new StandIns("cmd.exe", "Explorer.exe", "services.msc"))
+            {
+                Form1 main = OpenMain();
+                ListView compView = (ListView)Field(main, "compView");
+                compView.Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == "127.0.0.1").Selected = true;
+                ToolStripMenuItem admin = (ToolStripMenuItem)((ContextMenuStrip)compView.ContextMenuStrip).Items[0];
+                foreach (ToolStripItem item in admin.DropDownItems)
+                    item.PerformClick();
+                List<string> calls = programs.Calls(3);
+                // Mono splits the arguments as a POSIX shell does, so the share's backslashes may not arrive.
+                Assert.Equal("cmd.exe /k ping.exe 127.0.0.1", calls[0]);
+                Assert.Matches(@"^Explorer\.exe \\?\\127\.0\.0\.1\\?C\$$", calls[1]);
+                Assert.Equal("services.msc /computer=127.0.0.1", calls[2]);
             }
         }
 
@@ -177,6 +196,10 @@ namespace VNCAdmin2.Tests
             Click(main, "iconViewToolStripMenuItem");
             Assert.Equal(View.Details, compView.View);
             Assert.Equal(new[] { "Name", "Address" }, compView.Columns.Cast<ColumnHeader>().Select(c => c.Text));
+            Call(main, "sort", null, new ColumnClickEventArgs(0));
+            Assert.Equal(new[] { "web test server", "web prod server", "database" }, compView.Items.Cast<ListViewItem>().Select(i => i.Text));
+            Call(main, "sort", null, new ColumnClickEventArgs(0));
+            Assert.Equal("database", compView.Items[0].Text);
             Click(main, "iconViewToolStripMenuItem");
             Assert.Equal(View.Tile, compView.View);
         }

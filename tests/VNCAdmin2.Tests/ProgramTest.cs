@@ -137,24 +137,28 @@ namespace VNCAdmin2.Tests
         }
 
         /// <summary>
-        /// Puts a vncviewer.exe first on PATH that writes down the command line it is given.
+        /// Puts the programs named first on PATH, each writing down its name and the command line
+        /// it is given.
         /// </summary>
-        protected sealed class Viewer : IDisposable
+        protected sealed class StandIns : IDisposable
         {
             readonly string path = Environment.GetEnvironmentVariable("PATH");
             readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
 
-            public Viewer()
+            public StandIns(params string[] programs)
             {
                 Directory.CreateDirectory(dir);
-                File.WriteAllText(Path.Combine(dir, "vncviewer.exe"), "#!/bin/sh\necho \"$*\" >> \"$0.log\"\n");
-                Process.Start("chmod", "+x " + dir + "/vncviewer.exe").WaitForExit();
+                foreach (string program in programs)
+                {
+                    File.WriteAllText(Path.Combine(dir, program), "#!/bin/sh\nprintf '%s\\n' \"${0##*/} $*\" >> \"${0%/*}/calls.log\"\n");
+                    Process.Start("chmod", "+x " + dir + "/" + program).WaitForExit();
+                }
                 Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
             }
 
             public List<string> Calls(int count)
             {
-                string log = Path.Combine(dir, "vncviewer.exe.log");
+                string log = Path.Combine(dir, "calls.log");
                 WaitFor(() => File.Exists(log) && File.ReadAllLines(log).Length >= count);
                 return File.Exists(log) ? File.ReadAllLines(log).OrderBy(l => l).ToList() : new List<string>();
             }

@@ -13,15 +13,15 @@ namespace VNCAdmin2.Tests
         [Fact]
         public void ConnectFromTheMenuAndAComputerWithCommandsGetTheRightViewerArguments()
         {
-            using (Viewer viewer = new Viewer())
+            using (StandIns viewer = new StandIns("vncviewer.exe"))
             {
                 Form1 main = OpenMain();
                 Focus(main, "127.0.0.1");
                 Click(main, "connectToolStripMenuItem");
-                Assert.Equal(new[] { "127.0.0.1::5900 -password secret" }, viewer.Calls(1));
+                Assert.Equal(new[] { "vncviewer.exe 127.0.0.1::5900 -password secret" }, viewer.Calls(1));
                 Sql("UPDATE Commands SET Password = '', Commands = '-viewonly' WHERE MachineID = 1");
                 Call(main, "compView_OnDoubleClick", null, EventArgs.Empty);
-                Assert.Equal(new[] { "127.0.0.1::5900 -password secret", "127.0.0.1::5900 -viewonly" }, viewer.Calls(2));
+                Assert.Equal(new[] { "vncviewer.exe 127.0.0.1::5900 -password secret", "vncviewer.exe 127.0.0.1::5900 -viewonly" }, viewer.Calls(2));
                 Assert.Empty(Messages);
             }
         }
