@@ -110,8 +110,7 @@ namespace System.Management
                     break;
                 case "win32_processor":
                     schema = new[] { "Name", "NumberOfLogicalProcessors" };
-                    var model = Lines("/proc/cpuinfo").FirstOrDefault(l => Regex.IsMatch(l, @"^model name\s*:"));
-                    rows = One(model != null ? model.Substring(model.IndexOf(':') + 1).Trim() : Lscpu(), (uint)Environment.ProcessorCount);
+                    rows = One(Value(Lines("/proc/cpuinfo"), "model name") ?? Lscpu(), (uint)Environment.ProcessorCount);
                     break;
                 case "win32_pingstatus":
                     schema = new[] { "Address", "StatusCode" };
@@ -149,6 +148,13 @@ namespace System.Management
             return string.IsNullOrEmpty(l) ? null : l;
         }
 
+        // The value of the first "key : value" line of that key, or null.
+        static string Value(string[] lines, string key)
+        {
+            var line = lines.FirstOrDefault(l => Regex.IsMatch(l, "^" + key + @"\s*:"));
+            return line?.Substring(line.IndexOf(':') + 1).Trim();
+        }
+
         // Arm's /proc/cpuinfo has no model name: lscpu names the processor by its vendor and model.
         static string Lscpu()
         {
@@ -156,12 +162,10 @@ namespace System.Management
             {
                 var start = new Diagnostics.ProcessStartInfo("lscpu") { UseShellExecute = false, RedirectStandardOutput = true };
                 start.EnvironmentVariables["LC_ALL"] = "C";
-                string[] fields;
+                string[] lines;
                 using (var p = Diagnostics.Process.Start(start))
-                    fields = p.StandardOutput.ReadToEnd().Split('\n');
-                var name = string.Join(" ", new[] { "Vendor ID", "Model name" }
-                    .Select(k => fields.FirstOrDefault(l => l.StartsWith(k + ":")))
-                    .Where(l => l != null).Select(l => l.Substring(l.IndexOf(':') + 1).Trim()));
+                    lines = p.StandardOutput.ReadToEnd().Split('\n');
+                var name = string.Join(" ", new[] { "Vendor ID", "Model name" }.Select(k => Value(lines, k)).Where(v => v != null));
                 return name == "" ? null : name;
             }
             catch (Exception) { return null; }
