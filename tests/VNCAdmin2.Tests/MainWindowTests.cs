@@ -82,8 +82,8 @@ namespace VNCAdmin2.Tests
                 foreach (ToolStripItem item in admin.DropDownItems)
                     item.PerformClick();
                 List<string> calls = programs.Calls(3);
-                // Mono splits the arguments as a POSIX shell does, so the share's backslashes may not arrive.
                 Assert.Equal("cmd.exe /k ping.exe 127.0.0.1", calls[0]);
+                // Mono splits the arguments as a POSIX shell does, so the share's backslashes may not arrive.
                 Assert.Matches(@"^Explorer\.exe \\?\\127\.0\.0\.1\\?C\$$", calls[1]);
                 Assert.Equal("services.msc /computer=127.0.0.1", calls[2]);
             }
