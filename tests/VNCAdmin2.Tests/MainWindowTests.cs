@@ -26,6 +26,7 @@ namespace VNCAdmin2.Tests
         [Fact]
         public void SelectingATagShowsItsChildrenAndItsComputers()
         {
+            Sql("INSERT INTO Security VALUES (2, 'Domain Admins')");
             Form1 main = OpenMain();
             main.tagList.SelectedNode = main.tagList.Nodes[0];
             Assert.Equal(new[] { "prod" }, main.tagList.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
@@ -50,8 +51,9 @@ namespace VNCAdmin2.Tests
         public void SearchRulesMatchWordsDropMinusWordsAndKeepToTheGroups()
         {
             Sql("INSERT INTO TagLink VALUES (4, 1) INSERT INTO Machines VALUES (5, 'db2', 'backup', '127.0.0.5') INSERT INTO Security VALUES (5, 'VNC Users') INSERT INTO TagLink VALUES (5, 2)");
-            string batch = new search().searchBuilder("web -test +prod", new System.Collections.ArrayList { "VNC Users" }).ToString();
-            Assert.Equal(new[] { "web prod server|127.0.0.1", "backup|127.0.0.5" }, Rows(batch + " ORDER BY Address"));
+            System.Collections.ArrayList groups = new System.Collections.ArrayList { "VNC Users" };
+            Assert.Equal(new[] { "web prod server|127.0.0.1" }, Rows(new search().searchBuilder("web -test +prod", groups) + " ORDER BY Address"));
+            Assert.Equal(new[] { "web prod server|127.0.0.1" }, Rows(new search().searchBuilder("web +prod", groups) + " ORDER BY Address"));
         }
 
         [Fact]

@@ -179,7 +179,7 @@ namespace VNCAdmin2.@_
                     bquery2.Append("@group" + groupIndex + " OR Security.ADGroup = ");
                 }
 
-                string query3 = "SELECT DISTINCT Machines.Description, Machines.Address FROM Machines INNER JOIN TagLink ON TagLink.MachineID = Machines.MachineID INNER JOIN Tags ON TagLink.Tag = Tags.TagID INNER JOIN Security ON Security.MachineID = Machines.MachineID WHERE Tags.Tag = @tag AND Security.ADGroup = ";
+                string query3 = "SELECT DISTINCT Machines.Description, Machines.Address FROM Machines INNER JOIN TagLink ON TagLink.MachineID = Machines.MachineID INNER JOIN Tags ON TagLink.Tag = Tags.TagID INNER JOIN Security ON Security.MachineID = Machines.MachineID WHERE Tags.Tag = @tag AND ( Security.ADGroup = ";
 
                 StringBuilder bquery3 = new StringBuilder(query3);
                 for (int groupIndex = 0; groupIndex < adGroups.Count; groupIndex++)
@@ -191,6 +191,7 @@ namespace VNCAdmin2.@_
 
                 int byeQuery3 = bquery3.Length - 23;
                 bquery3.Remove(byeQuery3, 23);
+                bquery3.Append(" )");
 
                 if (compView.View != View.Details)
                 {

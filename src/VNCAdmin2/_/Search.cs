@@ -42,7 +42,7 @@ namespace VNCAdmin2._
             "INNER JOIN Security ON Machines.MachineID = Security.MachineID " +
             "INNER JOIN TagLink ON Machines.MachineID = TagLink.MachineID " +
             "INNER JOIN Tags ON TagLink.Tag = Tags.TagID " +
-            "WHERE Machines.Description LIKE '%"+ searchterm + "%' OR Machines.Address LIKE '%" + searchterm + "%' OR Tags.Tag LIKE '%" + searchterm + "%' ";
+            "WHERE ( Machines.Description LIKE '%"+ searchterm + "%' OR Machines.Address LIKE '%" + searchterm + "%' OR Tags.Tag LIKE '%" + searchterm + "%' ) ";
 
             additional = " INSERT INTO @machineTable([Description], [Address]) SELECT DISTINCT Description, Address FROM @tempTable1 WHERE ";
             
@@ -87,7 +87,7 @@ namespace VNCAdmin2._
                     query = query.Replace("'", "''");
 
                     //query
-                    query2 = " AND Machines.Description LIKE '%" + query + "%' OR Machines.Address LIKE '%" + query + "%' OR Tags.Tag LIKE '%" + query + "%'";
+                    query2 = " AND ( Machines.Description LIKE '%" + query + "%' OR Machines.Address LIKE '%" + query + "%' OR Tags.Tag LIKE '%" + query + "%' )";
 
                     builder.Append(query2);    
                 }
