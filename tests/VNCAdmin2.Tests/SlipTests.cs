@@ -22,6 +22,10 @@ namespace VNCAdmin2.Tests
                 Sql("UPDATE Commands SET Password = '', Commands = '-viewonly' WHERE MachineID = 1");
                 Call(main, "compView_OnDoubleClick", null, EventArgs.Empty);
                 Assert.Equal(new[] { "vncviewer.exe 127.0.0.1::5900 -password secret", "vncviewer.exe 127.0.0.1::5900 -viewonly" }, viewer.Calls(2));
+                Sql("INSERT INTO Commands VALUES ('other', 5901, '', 2)");
+                Focus(main, "127.0.0.2");
+                Click(main, "connectToolStripMenuItem");
+                Assert.Contains("vncviewer.exe 127.0.0.2::5901 -password other", viewer.Calls(3));
                 Assert.Empty(Messages);
             }
         }

@@ -921,7 +921,7 @@ namespace VNCAdmin2.@_
                 string id = item;
                 globals conf = new globals();
                 SqlConnection dbConnection2 = new SqlConnection(conf.connect);
-                string querySQL = "SELECT DISTINCT Commands.Password, Commands.Port, Commands.Commands, Machines.Address FROM Commands, Machines WHERE Machines.Address = @address ";
+                string querySQL = "SELECT DISTINCT Commands.Password, Commands.Port, Commands.Commands, Machines.Address FROM Commands INNER JOIN Machines ON Machines.MachineID = Commands.MachineID WHERE Machines.Address = @address ";
                 SqlCommand queryAdv3 = new SqlCommand(querySQL, dbConnection2);
                 queryAdv3.Parameters.AddWithValue("@address", id ?? "");
                 try
