@@ -146,6 +146,16 @@ namespace VNCAdmin2.Tests
             Assert.Equal(new[] { "web1|renamed|127.0.0.1" }, Rows("SELECT Name, Description, Address FROM Machines WHERE MachineID = 1"));
             Assert.Equal(new[] { "5901" }, Rows("SELECT Port FROM Commands WHERE MachineID = 1"));
             Assert.Equal(new[] { "1" }, Rows("SELECT Tag FROM TagLink WHERE MachineID = 1"));
+
+            editItem untagged = new editItem("127.0.0.4");
+            untagged.Show();
+            Assert.Equal("hidden", ((Control)Field(untagged, "nameText")).Text);
+            Type(untagged, "ipText", "127.0.0.14");
+            Click(untagged, "updateBtn");
+            Click(untagged, "updateBtn");
+            Assert.Equal(new[] { "hidden|web hidden|127.0.0.14" }, Rows("SELECT Name, Description, Address FROM Machines WHERE MachineID = 4"));
+            Assert.Equal("Updated successfully.", Messages[1]);
+            Assert.StartsWith("Error updating record.", Messages[2]);
         }
 
         [Fact]

@@ -783,10 +783,9 @@ namespace VNCAdmin2._
 		{
 			globals Global = new globals();
 			SqlConnection myConnection = new SqlConnection(Global.connect);
-			// Inner joins to TagLink and Tags mean a machine with no tags returns no rows. Name,
-			// description and MachineID then stay empty, and the Commands lookup below finds
-			// nothing.
-			SqlCommand Command = new SqlCommand("SELECT DISTINCT Machines.MachineID, Machines.Name, Machines.Description, Tags.Tag FROM Machines INNER JOIN TagLink ON Machines.MachineID = TagLink.MachineID INNER JOIN Tags ON TagLink.Tag = Tags.TagID WHERE Address = @Address ", myConnection);
+			// Left joins to TagLink and Tags still return one row, with a null tag, for a machine
+			// with no tags, so its name, description and commands load too.
+			SqlCommand Command = new SqlCommand("SELECT DISTINCT Machines.MachineID, Machines.Name, Machines.Description, Tags.Tag FROM Machines LEFT JOIN TagLink ON Machines.MachineID = TagLink.MachineID LEFT JOIN Tags ON TagLink.Tag = Tags.TagID WHERE Address = @Address ", myConnection);
 			Command.Parameters.AddWithValue("@Address", (object)pc ?? DBNull.Value);
 			try
 			{
@@ -804,7 +803,8 @@ namespace VNCAdmin2._
 						sb.AppendFormat(reader.GetValue(0).ToString()); 					
 						nameText.Text = reader.GetValue(1).ToString();
 						descText.Text = reader.GetValue(2).ToString();						
-						checkedItems.Add(reader.GetValue(3).ToString());
+						if(!reader.IsDBNull(3))
+							checkedItems.Add(reader.GetValue(3).ToString());
 						i++;	
 					}			
 				}
@@ -896,6 +896,9 @@ namespace VNCAdmin2._
 			try
 			{
 				myConnection.Open();
+				// No machine has the address the dialog was opened with (macID gave no ID).
+				if(machineid == null)
+					throw new ArgumentNullException("machineid");
 				Command.ExecuteNonQuery();
 				CommandCommands.ExecuteNonQuery();
 				cmdDelTags.ExecuteNonQuery();				
@@ -910,6 +913,7 @@ namespace VNCAdmin2._
 					cmdAddTags.Parameters.Add("@Tag", SqlDbType.Int).Value = tag.tagid(item);
 					cmdAddTags.ExecuteNonQuery();				
 				}				
+				MessageBox.Show("Updated successfully.");
 			}		
 			catch(Exception ex)
 			{
@@ -918,7 +922,6 @@ namespace VNCAdmin2._
 			finally
 			{				
 				myConnection.Close();
-				MessageBox.Show("Updated successfully.");
 			}											
 		}
 
