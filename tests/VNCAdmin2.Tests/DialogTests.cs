@@ -22,12 +22,15 @@ namespace VNCAdmin2.Tests
         [Fact]
         public void SecurityEditorSavesTicksAtOnceAndSearchNarrowsTheGrid()
         {
+            Sql("INSERT INTO Security VALUES (1, 'Other Group')");
             Form1 main = OpenMain();
-            List<string> shown = null;
+            List<string> shown = null, ticks = null;
             Dialogs.Enqueue(dialog =>
             {
                 DataGridView grid = (DataGridView)Field(dialog, "secGrid");
-                int row = grid.Rows.Cast<DataGridViewRow>().Single(r => r.Cells[0].Value.ToString() == "1").Index;
+                DataGridViewRow[] rows = grid.Rows.Cast<DataGridViewRow>().Where(r => r.Cells[0].Value.ToString() == "1").ToArray();
+                ticks = rows.Select(r => r.Cells["Other Group"].Value + "|" + r.Cells["VNC Users"].Value).ToList();
+                int row = rows[0].Index;
                 Tick(grid, row, "Other Group", true);
                 Tick(grid, row, "VNC Users", false);
                 Type(dialog, "searchBox", "DATA");
@@ -36,6 +39,7 @@ namespace VNCAdmin2.Tests
                 dialog.Close();
             });
             Click(main, "secMenu");
+            Assert.Equal(new[] { "Checked|Checked" }, ticks);
             Assert.Equal(new[] { "Other Group" }, Rows("SELECT ADGroup FROM Security WHERE MachineID = 1"));
             Assert.Equal(new[] { "database" }, shown);
         }

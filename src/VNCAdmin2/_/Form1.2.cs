@@ -207,8 +207,8 @@ namespace VNCAdmin2._
 
 		private void grpEditor_Click(object sender, System.EventArgs e)
 		{
-			securityGroupEditor grpeditor = new securityGroupEditor();
-			grpeditor.ShowDialog();
+			using(securityGroupEditor grpeditor = new securityGroupEditor())
+				grpeditor.ShowDialog();
 		}
 		private void search_onenter(object sender, System.Windows.Forms.KeyPressEventArgs e)
 		{
@@ -277,17 +277,16 @@ namespace VNCAdmin2._
 
 						secGrid.AlternatingRowsDefaultCellStyle.BackColor = Color.LightGray;
 
-                        // Both branches add the same row. Every reader row adds a new grid row, so
-                        // a machine linked to three groups shows as three rows, each with one
-                        // ticked box.
+                        // Rows come ordered by MachineID, so a machine linked to several groups
+                        // gets one grid row; its next reader rows only tick their group there.
                         int itemCount = secGrid.Rows.Count - 1;
 
-						if(itemCount >= 0)
+						if(itemCount >= 0 && secGrid[0, itemCount].Value.ToString() != macID)
 						{
 							string[] row = new string[] {macID, ip, desc};														
 							secGrid.Rows.Add(row);							
 						}
-						else
+						else if(itemCount < 0)
 						{
 							string[] row = new string[] {macID, ip, desc};							
 							secGrid.Rows.Add(row);														
@@ -314,8 +313,9 @@ namespace VNCAdmin2._
 			finally
 			{
 				myConnection.Close();
-				// This runs in finally on every load, so each Escape reload adds another
-				// saveChange subscription to CellMouseUp.
+				// This runs in finally on every load, so each Escape reload first drops the
+				// subscription the last load made; saveChange stays subscribed once.
+				this.secGrid.CellMouseUp -= new DataGridViewCellMouseEventHandler(this.saveChange);
 				this.secGrid.CellMouseUp += new DataGridViewCellMouseEventHandler(this.saveChange);
 			}
 		}
