@@ -38,23 +38,42 @@ namespace VNCAdmin2.Tests
             Sql("UPDATE Machines SET Address = 'nosuchhost.invalid' WHERE MachineID = 1");
             editItem edit = new editItem("nosuchhost.invalid");
             edit.Show();
+            System.Diagnostics.Stopwatch lookup = System.Diagnostics.Stopwatch.StartNew();
             Click(edit, "updateWMIdbBTN");
+            Assert.InRange(lookup.ElapsedMilliseconds, 0, 10000);
             Assert.Equal("WMI Lookup Complete", ((Control)Field(edit, "wmiProgress")).Text);
+            Assert.True(((Control)Field(edit, "updateWMIdbBTN")).Enabled);
             Assert.Empty(Rows("SELECT * FROM WMIData"));
         }
 
         [Fact]
         public void SelectingThisComputerShowsItOnlineWithItsUserAndPhone()
         {
+            Sql("UPDATE Machines SET Address = 'nosuchhost.invalid' WHERE MachineID = 3");
             Form1 main = OpenMain();
-            ListViewItem item = ((ListView)Field(main, "compView")).Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == "127.0.0.1");
-            item.Focused = true;
-            item.Selected = true;
+            ListView compView = (ListView)Field(main, "compView");
+            ListViewItem item = compView.Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == "127.0.0.1");
             ToolStripItem userLbl = (ToolStripItem)Field(main, "usernameLbl");
-            Assert.True(WaitFor(() => userLbl.Visible));
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                item.Focused = true;
+                item.Selected = true;
+                Assert.True(WaitFor(() => userLbl.Visible));
+                Assert.True(WaitFor(() => item.ToolTipText == "System Online"));
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
             Assert.Equal(user, userLbl.Text);
             Assert.Equal("4321", ((ToolStripItem)Field(main, "phoneLbl")).Text);
-            Assert.Equal("System Online", item.ToolTipText);
+
+            ListViewItem offline = compView.Items.Cast<ListViewItem>().Single(i => i.SubItems[1].Text == "nosuchhost.invalid");
+            offline.Focused = true;
+            offline.Selected = true;
+            Assert.True(WaitFor(() => !((System.Threading.Thread)Field(main, "grabData")).IsAlive));
+            Assert.Equal("", offline.ToolTipText);
         }
 
         [Fact]

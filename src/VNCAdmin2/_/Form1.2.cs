@@ -741,8 +741,8 @@ namespace VNCAdmin2._
 			{
 				myConnection.Open();
 				SqlDataReader reader = Command.ExecuteReader();			
-				// With no stored WMI rows, a refresh starts. It blocks for about 12.5 seconds, and
-				// the user must click Get Info again to see the results.
+				// With no stored WMI rows, a refresh starts. It blocks until the lookup ends (12.5
+				// seconds at most), and the user must click Get Info again to see the results.
 				if(reader.HasRows == false)
 				{
 					updateWMIsql();
@@ -756,9 +756,9 @@ namespace VNCAdmin2._
 						sb.Append(reader.GetValue(2).ToString() + " : " + reader.GetValue(1).ToString() + "\n");
 				}
 			}
-			catch(Exception)
+			catch(Exception ex)
 			{
-
+				MessageBox.Show("Error reading WMI data.\n" + ex.Message);
 			}
 			finally
 			{
@@ -976,10 +976,10 @@ namespace VNCAdmin2._
             // Busy-waits until the worker thread has actually started, so the wait below is
             // measured from the thread's start.
             do { } while (grabWMI.IsAlive == false);
-            // The UI thread sleeps for 12.5 seconds, then aborts the worker whether or not it has
-            // finished. Any work still pending at that point is cut off.
-            System.Threading.Thread.Sleep(12500);
-            grabWMI.Abort();
+            // The UI thread waits for the worker to finish, for 12.5 seconds at most, and aborts
+            // it only if it is still running then.
+            if (grabWMI.Join(12500) == false)
+                grabWMI.Abort();
             // If the thread is still alive after the first abort, it is aborted again, with a 250
             // ms pause to let it end.
             if ((grabWMI != null) && (grabWMI.IsAlive == true))
@@ -988,6 +988,7 @@ namespace VNCAdmin2._
                 System.Threading.Thread.Sleep(250);
             }
             wmiProgress.Text = "WMI Lookup Complete";
+            updateWMIdbBTN.Enabled = true;
             return;
         }
 		#endregion

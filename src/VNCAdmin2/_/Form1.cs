@@ -695,6 +695,7 @@ namespace VNCAdmin2.@_
 
         private void isMachineAlive()
         {
+            status = false;
             String SearchString = "SELECT StatusCode FROM Win32_PingStatus WHERE ADDRESS ='{0}'";
             ManagementObjectSearcher searcher = new ManagementObjectSearcher();
             searcher.Query = new ObjectQuery(string.Format(SearchString, computer));
@@ -781,12 +782,15 @@ namespace VNCAdmin2.@_
                         if ((GetUsername.userName != "") && (GetPhone.extension != ""))
                         {
 
-                            AddString(GetUsername.userName, GetPhone.extension);
+                            Invoke(m_DelegateAddString, GetUsername.userName, GetPhone.extension);
 
                         }
-                        compView.FocusedItem.ToolTipText = "System Online";
-                        compView.FocusedItem.ForeColor = SystemColors.WindowText;
-                        compView.FocusedItem.Font = new Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+                        Invoke((MethodInvoker)delegate
+                        {
+                            compView.FocusedItem.ToolTipText = "System Online";
+                            compView.FocusedItem.ForeColor = SystemColors.WindowText;
+                            compView.FocusedItem.Font = new Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+                        });
 
                         if (getUser != null)
                         {
