@@ -198,6 +198,7 @@ namespace VNCAdmin2.Tests
             Click(main, "xmlBtn");
             Assert.True(main.tagList.Enabled);
             Assert.Equal("Running With: SQL", ((ToolStripItem)Field(main, "xmlStatusLbl")).Text);
+            Assert.Equal(all, Items(main));
         }
 
         [Fact]

@@ -422,16 +422,16 @@ namespace VNCAdmin2.@_
                 xmlStatus = true;
                 buildList(null);
                 xmlStatusLbl.Text = "Running With: XML";
+                disable_controls();
                 delBtn.Enabled = false;
                 newConnectBtn.Enabled = false;
 
                 tagList.Enabled = false;
-                disable_controls();
             }
             else
             {
                 xmlStatus = false;
-                buildList("n");
+                buildList(null);
                 loadTags();
                 xmlStatusLbl.Text = "Running With: SQL";
                 delBtn.Enabled = true;
