@@ -213,6 +213,8 @@ namespace VNCAdmin2.Tests
             Assert.Equal(new[] { "web test server", "web prod server", "database" }, compView.Items.Cast<ListViewItem>().Select(i => i.Text));
             Call(main, "sort", null, new ColumnClickEventArgs(0));
             Assert.Equal("database", compView.Items[0].Text);
+            compView.Items.Clear();
+            Call(main, "sort", null, new ColumnClickEventArgs(0));
             Click(main, "iconViewToolStripMenuItem");
             Assert.Equal(View.Tile, compView.View);
         }

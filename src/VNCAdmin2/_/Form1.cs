@@ -1098,14 +1098,16 @@ namespace VNCAdmin2.@_
                 compView.Sorting = System.Windows.Forms.SortOrder.Ascending;
                 compView.Refresh();
                 int items = compView.Items.Count - 1;
-                compView.RedrawItems(0, items, false);
+                if (items >= 0)
+                    compView.RedrawItems(0, items, false);
             }
             else
             {
                 compView.Sorting = System.Windows.Forms.SortOrder.Descending;
                 compView.Refresh();
                 int items = compView.Items.Count - 1;
-                compView.RedrawItems(0, items, false);
+                if (items >= 0)
+                    compView.RedrawItems(0, items, false);
             }
 
         }
