@@ -498,7 +498,7 @@ namespace VNCAdmin2.@_
                 }
                 catch (Exception ex)
                 {
-                    ex.Message.ToString();
+                    MessageBox.Show("Error loading the child tags of " + e.Node.Text + ".\n" + ex.Message);
                 }
                 finally
                 {

@@ -257,9 +257,9 @@ namespace VNCAdmin2._
                     }
                 }
             }
-            catch
+            catch (Exception embarass)
             {
-
+                MessageBox.Show("Error updating tag. Please check database settings.\n" + embarass);
             }
             finally
             {
