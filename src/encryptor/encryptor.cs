@@ -26,13 +26,14 @@ namespace encryptor
             pw = FixBug(pw);
 
             // DES object
-            DES des = new DESCryptoServiceProvider();
+            using (DES des = new DESCryptoServiceProvider())
+            {
+                des.Padding = PaddingMode.None;
+                des.Mode = CipherMode.ECB;
 
-            des.Padding = PaddingMode.None;
-            des.Mode = CipherMode.ECB;
-
-            // Create an encryptor with the given key and IV.
-            des.CreateEncryptor(pw, null);
+                // Create an encryptor with the given key and IV.
+                des.CreateEncryptor(pw, null).Dispose();
+            }
 
             byte[] encResult = new byte[16];
 
