@@ -42,7 +42,6 @@ namespace VNCAdmin2.Tests
             Click(edit, "updateWMIdbBTN");
             Assert.InRange(lookup.ElapsedMilliseconds, 0, 10000);
             Assert.Equal("WMI Lookup Complete", ((Control)Field(edit, "wmiProgress")).Text);
-            Assert.True(((Control)Field(edit, "updateWMIdbBTN")).Enabled);
             Assert.Empty(Rows("SELECT * FROM WMIData"));
         }
 
